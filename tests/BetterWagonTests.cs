@@ -42,7 +42,7 @@ namespace BetterWagon.Tests
             Assert.Equal(new[] { 50f, 50f }, Pull(byLocalPlayer: true));
         }
 
-        static object[] Transpile(params CodeInstruction[] codes) =>
+        static CodeInstruction[] Transpile(params CodeInstruction[] codes) =>
             ((IEnumerable<CodeInstruction>)AccessTools.Method(typeof(BetterWagon.Vagon_Patch), "Transpiler")
                 .Invoke(null, new object[] { codes })).ToArray();
 
@@ -53,7 +53,7 @@ namespace BetterWagon.Tests
             var codes = new[] { OpCodes.Call, OpCodes.Ret, OpCodes.Call, OpCodes.Call, OpCodes.Ret }
                 .Select(opcode => new CodeInstruction(opcode, opcode == OpCodes.Call ? setMass : null)).ToArray();
             Assert.Equal(new object[] { setMass, null, typeof(BetterWagon).GetMethod("SetMass"), setMass, null },
-                Transpile(codes).Cast<CodeInstruction>().Select(code => code.operand));
+                Transpile(codes).Select(code => code.operand));
 
             var none = new[] { new CodeInstruction(OpCodes.Ret), new CodeInstruction(OpCodes.Nop), new CodeInstruction(OpCodes.Ret) };
             Assert.Equal(none, Transpile(none));
