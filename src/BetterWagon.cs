@@ -23,7 +23,7 @@ namespace BetterWagon
         public static BetterWagon context; //Mod context
 
 
-        private BepInEx.Configuration.ConfigEntry<bool> modEnabled; // mod on/off setting
+        private ConfigEntry<bool> modEnabled; // mod on/off setting
         public static ConfigEntry<int> nexusID; // nexus page mod id
 
 
