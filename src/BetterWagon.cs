@@ -56,11 +56,10 @@ namespace BetterWagon
             }
 
             // Mass is split evenly across the bodies. With no bodies, the loop sets nothing.
-            float num = setmass / m_bodies(__instance).Length;
-            Rigidbody[] array = m_bodies(__instance);
-            foreach (Rigidbody rigidbody in array)
+            float massPerBody = setmass / m_bodies(__instance).Length;
+            foreach (Rigidbody rigidbody in m_bodies(__instance))
             {
-                rigidbody.mass = num;
+                rigidbody.mass = massPerBody;
             }
         }
 
